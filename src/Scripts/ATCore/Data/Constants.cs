@@ -31,6 +31,7 @@ public enum DialogBehaviour
     FadesOut                        = 0x080, ///< this will make the dialog fade out after it's closed
     FadesBackground                 = 0x100, ///< if it's fading in or out, the background will be fading too
     HasCloseLabel                   = 0x200,  ///< will show a close label in the bottom left corner of the dialog which when clicked will close the dialog
+	checkCursorIfExists				= 0x800, ///< the normal cursor is shown while the mouse is over the dialog
 	DisableEnsureOnScreen			= 0x400 ///< disable the ensure on screen which moves the dialog back into screens space if its not currently in view
 };
 

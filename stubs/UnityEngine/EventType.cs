@@ -1,0 +1,9 @@
+// Stand-in for Unity's EventType.
+namespace UnityEngine
+{
+	public enum EventType
+	{
+		MouseDown,
+		Repaint
+	}
+}

@@ -1,0 +1,10 @@
+// Stand-in for Unity's ScaleMode.
+namespace UnityEngine
+{
+	public enum ScaleMode
+	{
+		StretchToFill,
+		ScaleAndCrop,
+		ScaleToFit
+	}
+}

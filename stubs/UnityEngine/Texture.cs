@@ -1,0 +1,7 @@
+// Stand-in for Unity's Texture: no pixels, only a name.
+namespace UnityEngine
+{
+	public class Texture : Object
+	{
+	}
+}
