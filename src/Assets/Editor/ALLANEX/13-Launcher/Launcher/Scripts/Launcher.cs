@@ -196,10 +196,10 @@ public class Launcher : MonoBehaviour {
 		
 		if (Time.realtimeSinceStartup - bgImageUpdateTime > changeImageTimer)
 		{
-			int imageIndex = UnityEngine.Random.Range(0, loaderBgs.Length - 1);
+			int imageIndex = UnityEngine.Random.Range(0, loaderBgs.Length);
 			for (int check = 0; (check < 10) && (LoaderBgIndex == imageIndex || previousLoaderBgIndex == imageIndex); check++)
 			{
-				imageIndex = UnityEngine.Random.Range(0, loaderBgs.Length - 1);
+				imageIndex = UnityEngine.Random.Range(0, loaderBgs.Length);
 			}
 			LoaderBgIndex = imageIndex;
 		}
@@ -583,6 +583,7 @@ public class Launcher : MonoBehaviour {
 					List<string> mirrorList = serverHashtable["mirror"] as List<string>;
 					if(mirrorList != null)
 					{
+						launcherUpdateState = LauncherUpdateState.PickingMirror;
 						List<Ping> pingList = new List<Ping>();
 						for(int i = 0; i < mirrorList.Count; i++)
 						{
