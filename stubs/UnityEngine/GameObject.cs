@@ -1,6 +1,4 @@
 // Stand-in for Unity's GameObject: AddComponent calls Awake at once and hands the component to the frame loop.
-using System;
-
 namespace UnityEngine
 {
 	public class GameObject : Object
