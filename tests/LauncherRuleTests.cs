@@ -10,7 +10,7 @@ using Xunit;
 public class LauncherRuleTests
 {
 	[Fact]
-	public void UpdateListLine_NeedsDirectoryFileAndHash_SizeIsOptional()
+	public void UpdateListLine_NeedsDirectoryFileAndHashInsideTheAppPath_SizeIsOptional()
 	{
 		Launcher.UpdateListEntry entry = Launcher.UpdateListEntry.Parse("Data/\tlevel1.dat\tq1w2e3==\t2048");
 
@@ -18,6 +18,8 @@ public class LauncherRuleTests
 		Assert.Equal(1048576f, Launcher.UpdateListEntry.Parse("\tDralato.exe\tq1w2e3==").size);
 		Assert.Null(Launcher.UpdateListEntry.Parse("Data/\tlevel1.dat\tq1w2e3==\tbig"));
 		Assert.Null(Launcher.UpdateListEntry.Parse("Data/\tlevel1.dat"));
+		Assert.Null(Launcher.UpdateListEntry.Parse("../\tlevel1.dat\tq1w2e3=="));
+		Assert.Null(Launcher.UpdateListEntry.Parse("Data/\t..\\..\\level1.dat\tq1w2e3=="));
 	}
 
 	[Fact]

@@ -406,7 +406,7 @@ public class Launcher : MonoBehaviour {
 			
 			if (isMacOS)
 			{
-				Chmod("777", UpdateListPath);
+				Chmod("755", UpdateListPath);
 			}
 			
 			webAssetList = new WebAssetList(www.text);
@@ -1078,6 +1078,10 @@ public class Launcher : MonoBehaviour {
 			output.directoryPath = split[0];
 			output.fileName = split[1];
 			output.hash = split[2];
+			if (Array.IndexOf((output.directoryPath + "/" + output.fileName).Split('/', '\\'), "..") >= 0)
+			{
+				return null; // climbs out of the application path
+			}
 			if(split.Length >= 4)
 			{
 				int intsize = 0;
@@ -1263,7 +1267,7 @@ public class Launcher : MonoBehaviour {
 								if (Launcher.isMacOS)
 								{
 									Directory.CreateDirectory(AbsoluteDirectoryPath);
-									Chmod("777", AbsoluteDirectoryPath);
+									Chmod("755", AbsoluteDirectoryPath);
 								}
 								else
 								{
@@ -1272,7 +1276,7 @@ public class Launcher : MonoBehaviour {
 							}
 							else if (Launcher.isMacOS)
 							{
-								Chmod("777", AbsoluteDirectoryPath);
+								Chmod("755", AbsoluteDirectoryPath);
 							}
 						}
 
@@ -1284,7 +1288,7 @@ public class Launcher : MonoBehaviour {
 
 						if (Launcher.isMacOS)
 						{
-							Chmod("777", AbsoluteDirectoryPath + fileName);
+							Chmod("755", AbsoluteDirectoryPath + fileName);
 						}
 						
 						if (IsValid) 
