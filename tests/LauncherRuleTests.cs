@@ -35,7 +35,7 @@ public class LauncherRuleTests
 	public void Mirrors_TheAnsweredFirst_ThenStatic1()
 	{
 		Launcher launcher = new GameObject("Launcher").AddComponent<Launcher>();
-		Comparison<Ping> order = (Comparison<Ping>)Delegate.CreateDelegate(typeof(Comparison<Ping>), launcher, "PingComprarer");
+		Comparison<Ping> order = (Comparison<Ping>)Delegate.CreateDelegate(typeof(Comparison<Ping>), launcher, "PingComparer");
 		Ping answered = new Ping("127.0.0.1");
 		List<Ping> mirrors = new List<Ping> { new Ping("http://static2.game-portal.example:9001/"), new Ping("http://static1.game-portal.example:9001/"), answered };
 		SpinWait.SpinUntil(() => answered.isDone, 5000);

@@ -118,11 +118,11 @@ public class Launcher : MonoBehaviour {
 		
 		if (isWindows) 
 		{
-			foreach (string sA in Environment.GetCommandLineArgs()) 
+			foreach (string arg in Environment.GetCommandLineArgs()) 
 			{
-				if (sA.StartsWith("atmo://")) 
+				if (arg.StartsWith("atmo://")) 
 				{
-					commandLineParameter = sA;
+					commandLineParameter = arg;
 				}
 			}
 		}
@@ -257,7 +257,7 @@ public class Launcher : MonoBehaviour {
 				}
 				break;
 			case LauncherUpdateState.UpdateNeeded:
-				Popup.Create(this, UpdatedNeededDialog, new Rect((Screen.width-300)*.5f, (Screen.height-150)*.5f, 300, 150), DialogBehaviour.checkCursorIfExists);
+				Popup.Create(this, UpdateNeededDialog, new Rect((Screen.width-300)*.5f, (Screen.height-150)*.5f, 300, 150), DialogBehaviour.checkCursorIfExists);
 				break;
 			case LauncherUpdateState.Error:
 				{
@@ -603,7 +603,7 @@ public class Launcher : MonoBehaviour {
 								yield return new WaitForEndOfFrame();
 							}
 						}
-						pingList.Sort(PingComprarer);
+						pingList.Sort(PingComparer);
 						webURL = pingList[0].ip;
 						DebugEx.Log("Set webURL to: " + WebURL);
 					}
@@ -639,7 +639,7 @@ public class Launcher : MonoBehaviour {
 		}
 	}
 	
-	int PingComprarer(Ping p1, Ping p2)
+	int PingComparer(Ping p1, Ping p2)
 	{
 		if(p1.isDone && !p2.isDone)
 			return -1;
@@ -993,10 +993,10 @@ public class Launcher : MonoBehaviour {
 		Popup.DrawTitle(popup.area, "Oops!");
 		
 		Popup.BeginDialog(popup.area);
-		GUIStyle versionStyle = skin.GetStyle("label");
-		GUILayout.Label("An error occurred. " + customErrorMessage, versionStyle);
+		GUIStyle labelStyle = skin.GetStyle("label");
+		GUILayout.Label("An error occurred. " + customErrorMessage, labelStyle);
 		GUILayout.BeginHorizontal();
-		GUILayout.Label("Please visit", versionStyle);
+		GUILayout.Label("Please visit", labelStyle);
 		GUILayout.Space(2);
 		if (GUILayout.Button("http://game-portal.example/help", skin.GetStyle("link")))
 		{
@@ -1004,7 +1004,7 @@ public class Launcher : MonoBehaviour {
 		}
 		GUILayout.FlexibleSpace();
 		GUILayout.EndHorizontal();
-		GUILayout.Label("for troubleshooting support.", versionStyle);
+		GUILayout.Label("for troubleshooting support.", labelStyle);
 		
 		Popup.EndDialog();
 		
@@ -1019,7 +1019,7 @@ public class Launcher : MonoBehaviour {
 		return action;
 	}
 	
-	private DialogAction UpdatedNeededDialog(Popup popup)
+	private DialogAction UpdateNeededDialog(Popup popup)
 	{
 		DialogAction action = DialogAction.None;
 		
@@ -1181,16 +1181,16 @@ public class Launcher : MonoBehaviour {
 		public string URL
 		{
 			get{
-				string str = StandaloneURL + ContentFolder + "/" + directoryPath + ScapedFileName;
+				string str = StandaloneURL + ContentFolder + "/" + directoryPath + EscapedFileName;
 				if (str.Contains("AssetBundles")) 
 				{
-					str = AssetsURL + "/" + ScapedFileName;
+					str = AssetsURL + "/" + EscapedFileName;
 				}
 				return str;
 			}
 		}
 		
-		public string ScapedFileName
+		public string EscapedFileName
 		{
 			get
 			{
@@ -1456,8 +1456,8 @@ public class Launcher : MonoBehaviour {
 				}
 				
 				progress = totalBytes > 0 ? downloadedBytes / totalBytes : 0;
-				const float unMegaEnBytes = 1048576.0f;
-				status = string.Format("Downloading updated content {0:0.0} of {1:0.0} Mb.", downloadedBytes / unMegaEnBytes, totalBytes / unMegaEnBytes);
+				const float megabyte = 1048576.0f;
+				status = string.Format("Downloading updated content {0:0.0} of {1:0.0} Mb.", downloadedBytes / megabyte, totalBytes / megabyte);
 				yield return new WaitForEndOfFrame();
 			}
 			
