@@ -24,7 +24,7 @@ public class PostEventRequest : RequestRoutine
 		sendBody.Add("_t", "postEventReq");
 
 		eventTable.Add("_t", "event");
-		eventTable.Add("aid", 31);
+		eventTable.Add("aid", Request.APPLICATION_ID);
 		eventTable.Add("timestamp", DateUtils.CurrentTimestamp);
 
 		sendBody.Add("event", eventTable);

@@ -77,7 +77,7 @@ public class Request : MonoBehaviour
 	{
 		if (instance != null)
 		{
-			DebugEx.LogError("There can be only one Request2 instance!", this);
+			DebugEx.LogError("There can be only one Request instance!", this);
 			return;
 		}
 
@@ -275,7 +275,7 @@ public class Request : MonoBehaviour
 
 		for(int i = 0; i < 16; i++)
 		{
-			key[i]=(byte)((( key[i] & 0xff) ^ ( sessionKey[i] & 0xff)) & 0xff);
+			key[i] = (byte)(key[i] ^ sessionKey[i]);
 		}
 
 		return key;

@@ -10,14 +10,14 @@ public class Response
 		{
 			Hashtable header = (Hashtable)response["header"];
 			
-			EncryptionType encryption = 0;
+			EncryptionType encryption = EncryptionType.NoEncryption;
 			
 			if (header["enc"] != null)
 			{
 				encryption = (EncryptionType)((int)(double)header["enc"]);
 			}
 			
-			bool decrypt = ((int)encryption >= (int)EncryptionType.ServerOnly);
+			bool decrypt = (encryption >= EncryptionType.ServerOnly);
 			
 			if (decrypt)
 			{
