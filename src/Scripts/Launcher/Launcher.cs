@@ -563,9 +563,7 @@ public class Launcher : MonoBehaviour {
 						{
 							if (reader.HasValue)
 							{
-								List<string> temp = serverHashtable[element] as List<string>;
-								temp.Add(reader.Value);
-								serverHashtable[element] = temp;
+								(serverHashtable[element] as List<string>).Add(reader.Value);
 							}							
 						}
 					}
@@ -576,7 +574,7 @@ public class Launcher : MonoBehaviour {
 			if(versionList != null)
 			{
 				Version currentVersion = new Version(version);
-				Version serverVersion = new Version(versionList[0].ToString());
+				Version serverVersion = new Version(versionList[0]);
 				
 				if(currentVersion.CompareTo(serverVersion) >= 0)
 				{
@@ -587,7 +585,7 @@ public class Launcher : MonoBehaviour {
 						List<Ping> pingList = new List<Ping>();
 						for(int i = 0; i < mirrorList.Count; i++)
 						{
-							string url = mirrorList[i].ToString();
+							string url = mirrorList[i];
 							if(!url.Contains(":9001"))
 							{
 								url = url.Insert(url.Length - 1, ":9001");
