@@ -6,7 +6,7 @@ using System.Threading;
 using UnityEngine;
 using Xunit;
 
-/// The rules the launcher's jobs rest on: the update list's lines and the order of the mirrors
+/// The rules the launcher rests on: the update list's lines and the order of the mirrors
 public class LauncherRuleTests
 {
 	[Fact]

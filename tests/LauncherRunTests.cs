@@ -27,7 +27,7 @@ public class FirstInstall : IDisposable
 	}
 }
 
-/// Jobs 1 to 9: the launcher run as a user runs it, against the portal and game stand-ins
+/// The launcher run as a user runs it, against the portal and game stand-ins
 public class LauncherRunTests : IClassFixture<FirstInstall>
 {
 	private readonly FirstInstall installed;

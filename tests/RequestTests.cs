@@ -4,7 +4,7 @@ using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-/// Job 10: the request library's messages, encryption and error codes
+/// The request library's messages, encryption and error codes
 public class RequestTests
 {
 	/// A request routine of the library, with its body added as a request adds it
